@@ -1,19 +1,19 @@
-using Draberix.Solus.Entity.Entities.DBSOLUS;
-using Draberix.Solus.Param;
+using Kcms.Solus.Entity.Entities.DBSOLUS;
+using Kcms.Solus.Param;
 using System;
 using System.Collections.Generic;
-using Draberix.Class;
+using Kcms.Class;
 using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.IO;
-using Draberix.Database;
-using Draberix.Solus.Comanda.ML;
+using Kcms.Database;
+using Kcms.Solus.Comanda.ML;
 using Mobcom;
 using Mobcom.Services;
-using Draberix.Erp.Hub.Model;
-using Draberix.Solus.Comanda;
+using Kcms.Erp.Hub.Model;
+using Kcms.Solus.Comanda;
 using System.Data;
 using MobComDataTransfer;
 using System.Web.UI.WebControls.WebParts;
@@ -96,13 +96,13 @@ namespace Mobcom
                 so.TipoImpRemotaSessao = so.PARAM_SOLUS.Geral.TipoImpRemota;
                 so.IsPacoteDadosCarregado = true;
 
-                Draberix.Solus.FindProd fp = new Draberix.Solus.FindProd(so.DbConnection, db);
+                Kcms.Solus.FindProd fp = new Kcms.Solus.FindProd(so.DbConnection, db);
 
                 if ((so.ProdConsumacao == null))
                 {
                     if (!string.IsNullOrEmpty(so.PARAM_SOLUS.Geral.CodBarraProdComplementaConsumacao))
                     {
-                        Draberix.Solus.Prod prodConsumacao = new Draberix.Solus.Prod();
+                        Kcms.Solus.Prod prodConsumacao = new Kcms.Solus.Prod();
 
                         if (!fp.BuscaProduto(ref prodConsumacao, so.PARAM_SOLUS.Geral.CodBarraProdComplementaConsumacao))
                         {
@@ -110,7 +110,7 @@ namespace Mobcom
                         }
                         else
                         {
-                            so.ProdConsumacao = new Draberix.Solus.Prod();
+                            so.ProdConsumacao = new Kcms.Solus.Prod();
                             so.ProdConsumacao.Assign(prodConsumacao);
                         }
                     }
@@ -120,7 +120,7 @@ namespace Mobcom
                 {
                     if (!string.IsNullOrEmpty(so.PARAM_SOLUS.Geral.CodBarraProdComplemCouvert))
                     {
-                        Draberix.Solus.Prod prodCouvert = new Draberix.Solus.Prod();
+                        Kcms.Solus.Prod prodCouvert = new Kcms.Solus.Prod();
 
                         if (!fp.BuscaProduto(ref prodCouvert, so.PARAM_SOLUS.Geral.CodBarraProdComplemCouvert))
                         {
@@ -128,7 +128,7 @@ namespace Mobcom
                         }
                         else
                         {
-                            so.ProdCouvert = new Draberix.Solus.Prod();
+                            so.ProdCouvert = new Kcms.Solus.Prod();
                             so.ProdCouvert.Assign(prodCouvert);
                         }
                     }
@@ -541,7 +541,7 @@ namespace Mobcom
 
                 lu_cmb_origens.Items.Clear();
 
-                if (so.TipoImpRemotaSessao == Draberix.Solus.Param.enmTipoImpRemota.enmTipoImpRemotaMobile)
+                if (so.TipoImpRemotaSessao == Kcms.Solus.Param.enmTipoImpRemota.enmTipoImpRemotaMobile)
                 {
                     lu_cmb_origens.DataSource = so.CDPONTOVENDA;
                     lu_cmb_origens.DataTextField = "DESCRICAO";
@@ -964,7 +964,7 @@ namespace Mobcom
                     cmPcClt.DESCRNF = so.ProdCouvert.DescricaoPDV;
                     cmPcClt.QTDE = multiplicador;
                     cmPcClt.UNIDADE = so.ProdCouvert.Unidade;
-                    cmPcClt.CODBARRA = ((Draberix.Solus.ProdSerialized)so.ProdCouvert).CodBarra;
+                    cmPcClt.CODBARRA = ((Kcms.Solus.ProdSerialized)so.ProdCouvert).CodBarra;
                     cmPcClt.HORA = DateTime.Now.TimeOfDay;
                     cmPcClt.ID = so.idCouvCons;
 
@@ -978,7 +978,7 @@ namespace Mobcom
                     cmPcClt.DESCRNF = so.ProdConsumacao.DescricaoPDV;
                     cmPcClt.QTDE = multiplicador;
                     cmPcClt.UNIDADE = so.ProdConsumacao.Unidade;
-                    cmPcClt.CODBARRA = ((Draberix.Solus.ProdSerialized)so.ProdConsumacao).CodBarra;
+                    cmPcClt.CODBARRA = ((Kcms.Solus.ProdSerialized)so.ProdConsumacao).CodBarra;
                     cmPcClt.HORA = DateTime.Now.TimeOfDay;
                     cmPcClt.ID = so.idCouvCons;
 
@@ -2199,7 +2199,7 @@ namespace Mobcom
 
                 TestarConexaoBancoDados();
 
-                var currentDBVersion = System.IO.File.ReadAllText(Server.MapPath("")+"\\LastUpdateSQL").ToInt();
+                var currentDBVersion = System.IO.File.ReadAllText(Path.Combine(Server.MapPath(""), "LastUpdateSQL")).ToInt();
 
                 //verificar se a última atualização do SQL está ok!
                 isAppActive = so.DbConnection.SQL("SELECT LASTUPDATE_DB FROM PARAM_GERAL").ToInt() >= currentDBVersion;
@@ -2387,11 +2387,11 @@ namespace Mobcom
 
                                     int vlrNrPessoas = client_session_nr_pessoas.Value.ToInt();
                                     string tpImp = ConvertValue.ToString(client_session_tipo_impressao.Value);
-                                    Draberix.Solus.Comanda.enmTipoImpressao enmTipoImp = Draberix.Solus.Comanda.enmTipoImpressao.enmTipoImpConsolidada;
+                                    Kcms.Solus.Comanda.enmTipoImpressao enmTipoImp = Kcms.Solus.Comanda.enmTipoImpressao.enmTipoImpConsolidada;
 
                                     try
                                     {
-                                        Draberix.Solus.Comanda.enmTipoImpressao? enmTipoImpAux = Enum.Parse(typeof(Draberix.Solus.Comanda.enmTipoImpressao), tpImp, true) as Draberix.Solus.Comanda.enmTipoImpressao?;
+                                        Kcms.Solus.Comanda.enmTipoImpressao? enmTipoImpAux = Enum.Parse(typeof(Kcms.Solus.Comanda.enmTipoImpressao), tpImp, true) as Kcms.Solus.Comanda.enmTipoImpressao?;
 
                                         if (enmTipoImpAux.HasValue)
                                         {

@@ -1,7 +1,6 @@
 using Kcms.Database;
 using Kcms.Solus.Entity.Entities.DBSOLUS;
 using Kcms.Solus.Param;
-using Kcms.Solus.Param.Contracts;
 using Mobcom.Services;
 using System.Web;
 using System.Web.SessionState;

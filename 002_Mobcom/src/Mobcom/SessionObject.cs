@@ -1,10 +1,8 @@
 using Kcms.Class;
 using Kcms.Database;
-using Kcms.ExtensionMethods;
 using Kcms.Functions;
 using Kcms.LogEvents;
 using Kcms.Solus.Comanda.Services;
-using Kcms.Solus.Entity.Entities.DBSGA;
 using Kcms.Solus.Entity.Entities.DBSOLUS;
 using Kcms.Solus.Param;
 using MobComDataTransfer;
