@@ -30,18 +30,28 @@ namespace Mobcom.Tests
         public readonly Parametros Parametros;
         public readonly Facade Facade;
 
-        public Banco()
+        public static readonly string Web = Path.Combine(Raiz, "002_Mobcom", "src", "DraberixSys_Mobcom2");
+
+        /// <summary>
+        /// Banco do site em execução (App_Data da raiz web), para conferir o que as tarefas da página e do Pede+ gravaram.
+        /// </summary>
+        public static Banco DoSite()
         {
-            Directory.CreateDirectory(Pasta);
-            using (SqliteConnection sqlite = new SqliteConnection("Data Source=" + Path.Combine(Pasta, "SOLUS.sqlite")))
-            {
-                sqlite.Open();
-                using (SqliteCommand comando = sqlite.CreateCommand())
-                {
-                    comando.CommandText = File.ReadAllText(Path.Combine(Raiz, "database", "schema.sql")) + File.ReadAllText(Path.Combine(Raiz, "stubs", "sample-data.sql"));
-                    comando.ExecuteNonQuery();
-                }
-            }
+            return new Banco(Path.Combine(Web, "App_Data"));
+        }
+
+        public Banco() : this(null)
+        {
+        }
+
+        private Banco(string pastaExistente)
+        {
+            // a mesma cultura do site (globalization do Web.config)
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("pt-BR");
+            if (pastaExistente != null)
+                Pasta = pastaExistente;
+            else
+                Criar();
 
             SqlServerSqlite.Pasta = Pasta;
             SqlServerSqlite.Iniciar();
@@ -54,9 +64,23 @@ namespace Mobcom.Tests
             Facade.comandaBO.ConfiguraLog(Pasta);
         }
 
-        public string[] ArquivosImpressao(string prefixo)
+        private void Criar()
         {
-            string pasta = Path.Combine(Pasta, "ImpRemota");
+            Directory.CreateDirectory(Pasta);
+            using (SqliteConnection sqlite = new SqliteConnection("Data Source=" + Path.Combine(Pasta, "SOLUS.sqlite")))
+            {
+                sqlite.Open();
+                using (SqliteCommand comando = sqlite.CreateCommand())
+                {
+                    comando.CommandText = File.ReadAllText(Path.Combine(Raiz, "database", "schema.sql")) + File.ReadAllText(Path.Combine(Raiz, "stubs", "sample-data.sql"));
+                    comando.ExecuteNonQuery();
+                }
+            }
+        }
+
+        public static string[] ArquivosImpressao(string raiz, string prefixo)
+        {
+            string pasta = Path.Combine(raiz, "ImpRemota");
             return Directory.Exists(pasta) ? Directory.GetFiles(pasta, prefixo + "*.xml") : new string[0];
         }
     }
@@ -158,8 +182,18 @@ namespace Mobcom.Tests
 
         public static void AguardarEmpresa()
         {
-            for (int i = 0; i < 60 && !cliente.GetStringAsync(Url + "/companies").Result.Contains("1"); i++)
+            for (int i = 0; i < 60; i++)
+            {
+                try
+                {
+                    if (cliente.GetStringAsync(Url + "/companies").Result.Contains("1"))
+                        return;
+                }
+                catch (AggregateException)
+                {
+                }
                 Thread.Sleep(1000);
+            }
         }
 
         public static string Enviar(string acao, string payload, string senha = null)

@@ -133,9 +133,11 @@ namespace SqlServer
             using (SqliteDataReader leitor = sqlite.ExecuteReader())
             {
                 Type[] tipos = new Type[leitor.FieldCount];
+                string[] declarados = new string[leitor.FieldCount];
                 for (int i = 0; i < leitor.FieldCount; i++)
                 {
-                    tipos[i] = TipoClr(leitor.GetDataTypeName(i));
+                    declarados[i] = leitor.GetDataTypeName(i) ?? "";
+                    tipos[i] = TipoClr(declarados[i]);
                     tabela.Columns.Add(leitor.GetName(i), tipos[i]);
                 }
 
@@ -143,7 +145,7 @@ namespace SqlServer
                 {
                     object[] valores = new object[leitor.FieldCount];
                     for (int i = 0; i < leitor.FieldCount; i++)
-                        valores[i] = leitor.IsDBNull(i) ? DBNull.Value : Converter(leitor.GetValue(i), tipos[i]);
+                        valores[i] = leitor.IsDBNull(i) ? DBNull.Value : Converter(leitor.GetValue(i), tipos[i], declarados[i]);
                     tabela.Rows.Add(valores);
                 }
             }
@@ -162,8 +164,12 @@ namespace SqlServer
             return typeof(object);
         }
 
-        private static object Converter(object valor, Type tipo)
+        private static object Converter(object valor, Type tipo, string declarado)
         {
+            // DECIMAL(p,s) volta com s casas, como no SQL Server
+            Match escala = Regex.Match(declarado, @"^(?:DECIMAL|NUMERIC)\s*\(\s*\d+\s*,\s*(\d+)\s*\)", RegexOptions.IgnoreCase);
+            if (escala.Success)
+                return decimal.Parse(Convert.ToDecimal(valor, CultureInfo.InvariantCulture).ToString("F" + escala.Groups[1].Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             if (tipo == typeof(TimeSpan))
                 return valor is DateTime ? ((DateTime)valor).TimeOfDay : TimeSpan.Parse(Convert.ToString(valor, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             if (tipo == typeof(DateTime) && !(valor is DateTime))

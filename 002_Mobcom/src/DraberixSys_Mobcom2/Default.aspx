@@ -42,7 +42,7 @@
                         <input type="text" id="cpoi_txt_observacao_item" runat="server" class="MobileTextBox" maxlength="100" />
                         <input type="text" id="cpoi_txt_observacao_item_personalizada" runat="server" style="display:none" />
                         <input type="text" id="cpoi_txt_observacao_item_personalizada_temp" runat="server" style="display:none" />
-                        <div id="cpoi_div_observacoes" runat="server"></div>
+                        <div id="cpoi_div_observacoes" runat="server" enableviewstate="false"></div>
                         <input type="button" id="Button13" runat="server" class="MobileMenuButton" value="OK" onclick="cpoi_confirmar();" />
                     </div>
 
@@ -56,7 +56,7 @@
                         <input type="button" class="MobileCubeButtonMedium" value="PEDIDO" onclick="cpil_mostrar();" />
                         <div><span id="cppgg_lbl_itens_count" runat="server"></span> <span id="cppgg_lbl_pedido_itens_count" runat="server"></span></div>
                         <input type="button" id="cppgg_btn_concluir_montagem" class="MobileMenuButton" value="CONCLUIR MONTAGEM" onclick="cppgg_concluir_montagem();" style="display:none" />
-                        <div id="cppgg_div_produtos" runat="server"></div>
+                        <div id="cppgg_div_produtos" runat="server" enableviewstate="false"></div>
                     </div>
 
                     <%-- Quantidade e lugar do produto --%>
@@ -156,11 +156,11 @@
                         <input type="button" id="cms_btn_mapa_mesa_cobranca" runat="server" class="MobileCubeButtonMedium" value="Cobrança" onclick="cms_mostrar_mapa('cobranca');" />
                         <input type="button" id="cms_btn_mapa_mesa_ociosa" runat="server" class="MobileCubeButtonMedium" value="Ociosas" onclick="cms_mostrar_mapa('ociosa');" />
                         <div id="dft_div_cms" runat="server">
-                            <div class="MapaMesa" id="cms_mapa_disponivel"><asp:Label ID="cms_qtde_mesa_disponivel" runat="server" /><div id="cms_div_mapa_mesa_disponivel" runat="server"></div></div>
-                            <div class="MapaMesa" id="cms_mapa_ocupada"><asp:Label ID="cms_qtde_mesa_ocupada" runat="server" /><div id="cms_div_mapa_mesa_ocupada" runat="server"></div></div>
-                            <div class="MapaMesa" id="cms_mapa_ociosa"><asp:Label ID="cms_qtde_mesa_ociosa" runat="server" /><div id="cms_div_mapa_mesa_ociosa" runat="server"></div></div>
-                            <div class="MapaMesa" id="cms_mapa_cobranca"><asp:Label ID="cms_qtde_mesa_cobranca" runat="server" /><div id="cms_div_mapa_mesa_cobranca" runat="server"></div></div>
-                            <div class="MapaMesa" id="cms_mapa_todos_status"><asp:Label ID="cms_qtde_mesa_todos_status" runat="server" /><div id="cms_div_mapa_mesa_todos_status" runat="server"></div></div>
+                            <div class="MapaMesa" id="cms_mapa_disponivel"><asp:Label ID="cms_qtde_mesa_disponivel" runat="server" /><div id="cms_div_mapa_mesa_disponivel" runat="server" enableviewstate="false"></div></div>
+                            <div class="MapaMesa" id="cms_mapa_ocupada"><asp:Label ID="cms_qtde_mesa_ocupada" runat="server" /><div id="cms_div_mapa_mesa_ocupada" runat="server" enableviewstate="false"></div></div>
+                            <div class="MapaMesa" id="cms_mapa_ociosa"><asp:Label ID="cms_qtde_mesa_ociosa" runat="server" /><div id="cms_div_mapa_mesa_ociosa" runat="server" enableviewstate="false"></div></div>
+                            <div class="MapaMesa" id="cms_mapa_cobranca"><asp:Label ID="cms_qtde_mesa_cobranca" runat="server" /><div id="cms_div_mapa_mesa_cobranca" runat="server" enableviewstate="false"></div></div>
+                            <div class="MapaMesa" id="cms_mapa_todos_status"><asp:Label ID="cms_qtde_mesa_todos_status" runat="server" /><div id="cms_div_mapa_mesa_todos_status" runat="server" enableviewstate="false"></div></div>
                         </div>
                         <input type="button" class="MobileMenuButton" value="VOLTAR" onclick="mostrarTela('dft_div_cmp');" />
                     </div>
@@ -178,8 +178,8 @@
                             <input type="button" value="Itens" onclick="cim_mostrar_container('ContainerItens');" />
                             <input type="button" value="Auxiliares" onclick="cim_mostrar_container('ContainerItensAuxiliares');" />
                         </div>
-                        <div id="ContainerItens" runat="server"></div>
-                        <div id="ContainerItensAuxiliares" runat="server"></div>
+                        <div id="ContainerItens" runat="server" enableviewstate="false"></div>
+                        <div id="ContainerItensAuxiliares" runat="server" enableviewstate="false"></div>
                         <input type="button" class="MobileMenuButton" value="VOLTAR" onclick="mostrarTela('dft_div_cmp');" />
                     </div>
 
@@ -190,7 +190,7 @@
                         <asp:Button ID="btnSenhaMesaComanda" runat="server" CssClass="MobileMenuButton" OnClientClick="return false;" />
                         <asp:Button ID="cmm_btn_GerarSenhaMesa" runat="server" CssClass="MobileMenuButton" Text="GERAR NOVA SENHA" OnClick="cmm_btn_GerarSenha_Click" />
                         <input type="button" class="MobileMenuButton" value="VINCULAR COMANDA" onclick="cmm_vincular_comanda();" />
-                        <div id="cms_div_comadas_vinculadas_mesa" runat="server"></div>
+                        <div id="cms_div_comadas_vinculadas_mesa" runat="server" enableviewstate="false"></div>
                         <asp:Button ID="cmm_btn_RemoverMesaDaComanda" runat="server" Text="REMOVER" OnClick="cmm_btn_RemoverMesaDaComanda_Click" style="display:none" />
                         <asp:Button ID="cmm_btn_CarregarComandasLigadasMesa" runat="server" Text="CARREGAR" OnClick="cmm_btn_CarregarComandasLigadasMesa_Click" style="display:none" />
                         <input type="button" class="MobileMenuButton" value="VOLTAR" onclick="mostrarTela('dft_div_cmp');" />
