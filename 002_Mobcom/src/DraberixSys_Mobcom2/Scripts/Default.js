@@ -247,6 +247,7 @@ function pggsp_filtrar(genero, grupo, subgrupo) {
     definir('cppgg_var_int_codgen', genero || 0);
     definir('cppgg_var_int_codgrp', grupo || 0);
     definir('cppgg_var_int_subgrupo', subgrupo || 0);
+    definir('cppgg_txt_pesquisa_produto', '');
     mostrarTela('dft_div_cppgg');
     cppgg_filtrar();
 }
