@@ -49,4 +49,10 @@ sed -e "s#@RUN@#$RUN#g" -e "s#@WEB@#$WEB#g" -e "s#@PORTA@#$PORTA#g" -e "s#@PORTA
     "$RAIZ/stubs/nginx.conf" > "$RUN/nginx.conf"
 nginx -c "$RUN/nginx.conf" -p "$RUN" 2>/dev/null
 
+# a primeira requisição compila a página e inicia a integração Pede+ (Application_Start)
+for i in $(seq 1 60); do
+    curl -sf -o /dev/null "http://127.0.0.1:$PORTA/Default.aspx" && break
+    sleep 1
+done
+
 echo "MobCom: http://127.0.0.1:$PORTA/Default.aspx"

@@ -10,7 +10,7 @@ rm -rf 002_Mobcom/src/DraberixSys_Mobcom2/App_Data/SOLUS.sqlite 002_Mobcom/src/D
 ./start.sh || exit 1
 
 for i in $(seq 1 60); do
-    curl -s -o /dev/null http://127.0.0.1:8080/Default.aspx && curl -s http://127.0.0.1:5080/companies | grep -q 1 && break
+    curl -s http://127.0.0.1:5080/companies | grep -q 1 && break
     sleep 1
 done
 

@@ -98,16 +98,10 @@ namespace Kcms.Solus.Entity.Entities.DBSOLUS
         public TimeSpan? HORA { get; set; }
     }
 
-    public class CMTCOMANDAVDAAUX
+    /// <summary>
+    /// Item auxiliar da comanda: as mesmas colunas de CMTCOMANDAVDA.
+    /// </summary>
+    public class CMTCOMANDAVDAAUX : CMTCOMANDAVDA
     {
-        public int ID { get; set; }
-        public string CODBARRA { get; set; }
-        public string DESCRNF { get; set; }
-        public string UNIDADE { get; set; }
-        public decimal? QTDE { get; set; }
-        public decimal? PRECOVENDA { get; set; }
-        public decimal? VLRTOTAL { get; set; }
-        public DateTime? DATA { get; set; }
-        public TimeSpan? HORA { get; set; }
     }
 }
