@@ -37,6 +37,11 @@ namespace Mobcom.Tests
             Assert.Equal("Senha: 1005", nav.Texto("lblSenha"));
             Assert.Equal(2, Regex.Matches(nav.Html, "MobileMenuButtonProdutoOrange").Count);
             Assert.Contains("MOLHO CHEDDAR", nav.Texto("ContainerItensAuxiliares"));
+
+            nav = Consultar("101");
+            Assert.Equal("dft_div_cim", nav.Tela);
+            Assert.Equal("Mesa: 101", nav.Texto("NumeroMesa"));
+            Assert.Equal("Senha: 1010", nav.Texto("lblSenha"));
         }
 
         [Fact]
