@@ -152,11 +152,8 @@ namespace Kcms.Database
 
     public class dbUtils
     {
-        private DatabaseConnection dbConnection;
-
         public dbUtils(DatabaseConnection dbConnection)
         {
-            this.dbConnection = dbConnection;
         }
 
         public string QuotedStr(string valor)

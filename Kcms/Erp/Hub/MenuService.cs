@@ -31,7 +31,6 @@ namespace Kcms.Erp.Hub.Model
 
         public class Order
         {
-            public int CompanyId { get; set; }
             public int OrderCheckCode { get; set; }
             public bool IsGroupCheck { get; set; }
             public string OrderControlId { get; set; }
@@ -95,9 +94,6 @@ namespace Kcms.Erp.Hub.Model
 
         public class OrderCheckStatus
         {
-            public int CompanyId { get; set; }
-            public int OrderCheckCode { get; set; }
-            public OrderCheckStatusType Status { get; set; }
         }
     }
 }
