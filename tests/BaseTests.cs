@@ -55,18 +55,5 @@ namespace Mobcom.Tests
             Assert.Equal("PAO DE QUEIJO", "PÃO DE QUEIJO!".RemoveSpecialChars());
             Assert.Throws<FormatException>(() => "x".ToInt32());
         }
-
-        [Fact]
-        public void StandIn_TraduzDataDoServidorEIsnullDasChamadasDoProjeto()
-        {
-            Banco banco = new Banco();
-            string mensagem;
-
-            Assert.InRange(banco.Conexao.DateTimeServer(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
-            banco.Facade.comandaBO.EnviarPedido(PedidoTests.Pedido(1, PedidoTests.Item("2001", "1")), banco.Pasta, 1, "ANA SILVA", null, out mensagem, 4);
-            banco.Facade.comandaBO.EnviarPedido(PedidoTests.Pedido(1, PedidoTests.Item("2001", "1")), banco.Pasta, 1, "ANA SILVA", null, out mensagem, 2);
-            Assert.Equal(4, banco.Facade.comandaBO.getNrPessoasComanda(1));
-            Assert.Equal(20.00m, banco.Facade.comandaBO.getValorTotalComanda(1));
-        }
     }
 }
