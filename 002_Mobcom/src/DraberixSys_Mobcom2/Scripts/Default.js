@@ -70,8 +70,10 @@ function cmc_teclar(tecla) {
     campo.value = tecla === '' ? campo.value.slice(0, -1) : campo.value + tecla;
 }
 
+// O servidor lê o código digitado como número de pessoas só quando o teclado pergunta por ele para o pedido.
 function cmc_ok() {
     sessionStorage.setItem('cmc_codigo_digitado', valor('cmc_txt_codigo_mesa'));
+    definir('client_session_asking_nrpessoa', String(elemento('lblTitulo').innerText === 'NÚMERO DE PESSOAS'));
 }
 
 function cmc_tipo_impressao(tipo) {
