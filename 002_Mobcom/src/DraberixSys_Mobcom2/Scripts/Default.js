@@ -48,6 +48,7 @@ function pageLoad() {
     else if (tela === 'dft_div_cppgg' || tela === 'dft_div_cpil') {
         cppgg_filtrar();
     }
+    if (tela === 'dft_div_cpil') cpil_mostrar();
     if (tela === 'dft_div_cmms') cms_mostrar_mapa('todos_status');
     if (tela === 'dft_div_cim') cim_mostrar_container(valor('client_session_container_visible') || 'ContainerItens');
 
@@ -339,6 +340,7 @@ function cppgg_concluir_montagem() {
     partes.forEach(function (i, n) { i.QTDE = formatar(n === partes.length - 1 ? total - parte * (partes.length - 1) : parte, 3); });
     cpil_gravar(itens);
     definir('cppgg_var_bool_montando', 'false');
+    cppgg_filtrar();
     cpil_mostrar();
 }
 
