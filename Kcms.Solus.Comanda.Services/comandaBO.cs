@@ -168,8 +168,9 @@ namespace Kcms.Solus.Comanda.Services
 
         public bool PedidoJaIntegrado(string idPedido)
         {
+            string filtro = " WHERE ID_PEDEMAIS = " + dbUtils.QuotedStr(idPedido);
             return !string.IsNullOrEmpty(idPedido) &&
-                dbConnection.SQL("SELECT COUNT(*) FROM CMTCOMANDAVDA WHERE ID_PEDEMAIS = " + dbUtils.QuotedStr(idPedido)).ToInt() > 0;
+                dbConnection.SQL("SELECT (SELECT COUNT(*) FROM CMTCOMANDAVDA" + filtro + ") + (SELECT COUNT(*) FROM CMTCOMANDAVDAAUX" + filtro + ")").ToInt() > 0;
         }
 
         public List<CDIMP_REMOTA> GetCDIMP_REMOTA()

@@ -145,6 +145,14 @@ namespace Mobcom.Tests
             return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : "";
         }
 
+        /// <summary>
+        /// Chama um método da página (PageMethods) com a sessão deste navegador.
+        /// </summary>
+        public string Metodo(string nome, string json)
+        {
+            return cliente.PostAsync(Url + "/" + nome, new StringContent(json, Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
+        }
+
         public string Valor(string id)
         {
             Match input = Regex.Matches(Html, Input).Cast<Match>().FirstOrDefault(m => Atributo(m.Value, "id") == id);

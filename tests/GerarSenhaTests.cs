@@ -1,6 +1,4 @@
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -39,9 +37,10 @@ namespace Mobcom.Tests
             Teclado(nav, "dft_div_vc", "102");
             Assert.Equal("13", nav.Valor("dft_thread_cod_mesa_transferida"));
             Assert.Equal("11", nav.Valor("dft_thread_cod_comanda_transferida"));
-            HttpClient cliente = new HttpClient();
-            string retorno = cliente.PostAsync(Navegador.Url + "/TransferirComanda", new StringContent("{\"codMesa\":13,\"codComanda\":102}", Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
-            Assert.Equal("{\"d\":\"\"}", retorno);
+            string transferir = "{\"codMesa\":13,\"codComanda\":102}";
+            Assert.Contains("O tempo de inatividade da sess", new Navegador().Metodo("TransferirComanda", transferir));
+            Assert.Equal(11, Banco.DoSite().Facade.comandaBO.GetCodigoMesaByComanda(102));
+            Assert.Equal("{\"d\":\"\"}", nav.Metodo("TransferirComanda", transferir));
             nav.Postar("cmm_btn_CarregarComandasLigadasMesa", "dft_thread_cod_mesa_atual", "13");
             Assert.Contains("cms_div_comadas_vinculadas_mesa_onclick(102)", nav.Html);
 

@@ -72,11 +72,28 @@ namespace Mobcom.Tests
         }
 
         [Fact]
+        public void CreateOrder_ComboDeUmSaborFracionadoESubitemSemValorTotal()
+        {
+            string combo = "{\"productBarcode\":\"C2\",\"productName\":\"Combo Pizza\",\"productTypeName\":\"Combo\",\"quantity\":1,\"sellValue\":44,\"subItems\":[" +
+                "{\"productBarcode\":\"1001\",\"productName\":\"Mussarela\",\"quantity\":1,\"sellValue\":40,\"totalValue\":40,\"isFractioned\":true}," +
+                "{\"productBarcode\":\"2004\",\"productName\":\"Agua\",\"quantity\":1,\"sellValue\":4,\"totalValue\":0}]}";
+
+            Assert.Equal("MenuServiceOrderCreated", PedeMais.Notificacao(PedeMais.Enviar("CreateOrder", Pedido(20, "PM-20", combo), "1020")));
+
+            DataTable itens = Banco.DoSite().Conexao.AsDataset("SELECT CODBARRA, QTDE FROM CMTCOMANDAVDA WHERE CODCOMANDA = 20 ORDER BY ID").Tables[0];
+            Assert.Equal(new[] { "1001", "2004" }, itens.Rows.Cast<DataRow>().Select(r => (string)r["CODBARRA"]));
+            Assert.Equal(new[] { 1m, 1m }, itens.Rows.Cast<DataRow>().Select(r => (decimal)r["QTDE"]));
+        }
+
+        [Fact]
         public void CreateOrder_CadaRecusa()
         {
             string item = "{\"productBarcode\":\"2002\",\"quantity\":1,\"sellValue\":5.5}";
             Assert.Equal("MenuServiceOrderCreated", PedeMais.Notificacao(PedeMais.Enviar("CreateOrder", Pedido(18, "PM-18", item), "1018")));
             Assert.Equal("MenuServiceDuplicateOrder", PedeMais.Notificacao(PedeMais.Enviar("CreateOrder", Pedido(18, "PM-18", item), "1018")));
+            string soAuxiliar = "{\"productBarcode\":\"1005\",\"quantity\":1,\"sellValue\":5}";
+            Assert.Equal("MenuServiceOrderCreated", PedeMais.Notificacao(PedeMais.Enviar("CreateOrder", Pedido(18, "PM-18a", soAuxiliar), "1018")));
+            Assert.Equal("MenuServiceDuplicateOrder", PedeMais.Notificacao(PedeMais.Enviar("CreateOrder", Pedido(18, "PM-18a", soAuxiliar), "1018")));
 
             string naoCadastrado = PedeMais.Enviar("CreateOrder", Pedido(18, "PM-18b", "{\"productBarcode\":\"7777\",\"quantity\":1,\"sellValue\":1}"), "1018");
             Assert.Equal("MenuServiceProductNotFound", PedeMais.Notificacao(naoCadastrado));

@@ -110,7 +110,11 @@ namespace Kcms.Database
                 {
                     for (int i = 0; i < leitor.FieldCount; i++)
                     {
-                        tabela.Columns.Add(leitor.GetName(i), leitor.GetFieldType(i) ?? typeof(object));
+                        // nomes repetidos ganham um número, como no preenchimento de um DataAdapter
+                        string nome = leitor.GetName(i);
+                        for (int n = 1; tabela.Columns.Contains(nome); n++)
+                            nome = leitor.GetName(i) + n;
+                        tabela.Columns.Add(nome, leitor.GetFieldType(i) ?? typeof(object));
                     }
 
                     object[] valores = new object[leitor.FieldCount];

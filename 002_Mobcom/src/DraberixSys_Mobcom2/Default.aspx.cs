@@ -352,8 +352,9 @@ namespace Mobcom
                     dft_pct_cdprodutos.Value += codProd + codBarra + codGenero + codGrupo + codSubgrupo + descrNf + permFracionar + prodAux + lugar + montagem + qtde + observacao + id + unidade + precoVend + precoWeb + embalagem + separaUnidades + cxCubo + "<#>";
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw ex;
             }
         }
         private void dft_carregar_tabela_imp_Remotas()
@@ -577,8 +578,9 @@ namespace Mobcom
                 cel_ddp_impressora_remota.DataValueField = "CODIMP_REMOTA";
                 cel_ddp_impressora_remota.DataBind();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw ex;
             }
         }
 
@@ -614,7 +616,7 @@ namespace Mobcom
                     HtmlGenericControl gnrcBR = new HtmlGenericControl("br");
                     HtmlGenericControl lbl = new HtmlGenericControl("label");
                     HtmlImage img = new HtmlImage();
-                    img.Attributes["heigth"] = "35px";
+                    img.Attributes["height"] = "35px";
                     img.Attributes["width"] = "35px";
                     string stat = results[rows, 1];
 
@@ -678,7 +680,7 @@ namespace Mobcom
 
                     HtmlImage img = new HtmlImage();
                     img.Src = "Images/status_mesa_aberta_60_60.gif";
-                    img.Attributes["heigth"] = "35px";
+                    img.Attributes["height"] = "35px";
                     img.Attributes["width"] = "35px";
                     lbl.InnerText = results[rows];
                     gnrc.Controls.Add(img);
@@ -727,7 +729,7 @@ namespace Mobcom
                     HtmlGenericControl lbl = new HtmlGenericControl("label");
                     HtmlImage img = new HtmlImage();
                     img.Src = "Images/status_mesa_ocupada_60_60.gif";
-                    img.Attributes["heigth"] = "35px";
+                    img.Attributes["height"] = "35px";
                     img.Attributes["width"] = "35px";
                     lbl.InnerText = results[rows];
                     gnrc.Controls.Add(img);
@@ -774,7 +776,7 @@ namespace Mobcom
                     HtmlGenericControl lbl = new HtmlGenericControl("label");
                     HtmlImage img = new HtmlImage();
                     img.Src = "Images/status_mesa_cobranca_57_59.gif";
-                    img.Attributes["heigth"] = "35px";
+                    img.Attributes["height"] = "35px";
                     img.Attributes["width"] = "35px";
                     lbl.InnerText = results[rows];
                     gnrc.Controls.Add(img);
@@ -822,7 +824,7 @@ namespace Mobcom
                     HtmlGenericControl lbl = new HtmlGenericControl("label");
                     HtmlImage img = new HtmlImage();
                     img.Src = "Images/status_mesa_ociosa_61_61.gif";
-                    img.Attributes["heigth"] = "35px";
+                    img.Attributes["height"] = "35px";
                     img.Attributes["width"] = "35px";
                     lbl.InnerText = results[rows, 0] + "\r\n";
                     lbl.InnerText += results[rows, 1];
@@ -1136,7 +1138,7 @@ namespace Mobcom
             }
             catch (Exception e)
             {
-                
+                throw e;
             }
         }
 
@@ -1699,7 +1701,7 @@ namespace Mobcom
                                 {
                                     if (pedidoPossuiProdutoOriginador == false)
                                     {
-                                        dft_thread_message.Value = erroEnviarPedido == null ? "PEDIDO NÃO ENVIADO, é necessário produto gerador de auxiliar!" : erroEnviarPedido.Message;
+                                        dft_thread_message.Value = erroEnviarPedido != null ? erroEnviarPedido.Message : string.IsNullOrEmpty(cppgg_var_pedido_lista_item.Value) ? "O pedido não possui itens." : "PEDIDO NÃO ENVIADO, é necessário produto gerador de auxiliar!";
                                         client_session_page.Value = Page_Realizar_Pedido;
                                         this.cpmp_carregar_produtos_consulta();
                                         this.cpoi_carregar_observacao_produto();
@@ -1712,7 +1714,7 @@ namespace Mobcom
                                             dft_thread_message.Value = "Pedido realizado com sucesso!";
                                             DirecionarMenuPrincipal();
 
-                                            PedidosEnviados.Add(GuidPedido.Value);
+                                            lock (PedidosEnviados) PedidosEnviados.Add(GuidPedido.Value);
                                         }
                                         else
                                         {
@@ -1770,18 +1772,21 @@ namespace Mobcom
 
             try
             {
-                if (PedidosEnviados.Count > 0)
+                lock (PedidosEnviados)
                 {
-                    enable = PedidosEnviados.FindIndex(guid => guid.Equals(GuidPedido.Value)) == -1;
-
-                    if (enable && PedidosEnviados.Count == 50)
+                    if (PedidosEnviados.Count > 0)
                     {
-                        PedidosEnviados.Clear();
+                        enable = PedidosEnviados.FindIndex(guid => guid.Equals(GuidPedido.Value)) == -1;
+
+                        if (enable && PedidosEnviados.Count == 50)
+                        {
+                            PedidosEnviados.Clear();
+                        }
                     }
-                }
-                else
-                {
-                    enable = true;
+                    else
+                    {
+                        enable = true;
+                    }
                 }
             }
             catch
@@ -2167,6 +2172,8 @@ namespace Mobcom
             }
             catch (Exception ex)
             {
+                aer_lbl_message.InnerText = ex.Message;
+                client_session_page.Value = Page_Generic_Error;
             }
             finally
             {
@@ -2700,7 +2707,7 @@ namespace Mobcom
                         case 3: img.Src = "Images/status_mesa_cobranca_57_59.gif"; break;
                         default: img.Src = "Images/status_mesa_aberta_60_60.gif"; break;
                     }
-                    img.Attributes["heigth"] = "35px";
+                    img.Attributes["height"] = "35px";
                     img.Attributes["width"] = "35px";
                     lbl.InnerText = listCOMANDAS[rows].CODCOMANDA.ToString();
                     gnrc.Controls.Add(img);
@@ -2943,6 +2950,8 @@ namespace Mobcom
         public static string TransferirComanda(int codMesa, int codComanda)
         {
             SessionObject so = Globals.GetSessionObject(System.Web.HttpContext.Current.Session);
+            if ((so.VendedorSessao == null) || (so.VendedorSessao.CODVENDEDOR <= 0))
+                return "O tempo de inatividade da sessão foi esgotado. A sessão foi encerrada automaticamente.";
             return so.FacadeBO.comandaBO.TransferirComandaDeMesa(codMesa, codComanda);
         }
 

@@ -41,7 +41,7 @@ namespace Mobcom.Services
                 {
                     if (facadeBO == null)
                     {
-                        if (dbConnection == null)
+                        if (dbConnection == null || dbConnection.Status == enmDatabaseStatus.enmDatabaseNotConnected)
                             OpenDatabaseConnection();
 
                         if (PARAM_SOLUS == null)

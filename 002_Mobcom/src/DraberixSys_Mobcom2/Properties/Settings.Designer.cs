@@ -34,7 +34,7 @@ namespace Mobcom.Properties
         }
 
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("mobcom")]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string DataBasePassword
         {
             get { return ((string)(this["DataBasePassword"])); }

@@ -424,7 +424,7 @@ namespace Mobcom.Hubs
 
                             foreach (var product in order.Items.Where(x => x.SubItems != null && x.SubItems.Any()).ToList())
                             {
-                                foreach (var subItem in product.SubItems.Where(x => x.TotalValue > 0))
+                                foreach (var subItem in product.SubItems.Where(x => x.SellValue != 0))
                                 {
                                     codigosDeBarras.Add(subItem.ProductBarcode);
                                 }
@@ -634,6 +634,11 @@ namespace Mobcom.Hubs
                                                                 break;
                                                             case 8:
                                                                 qtde = 125 / 1000M;
+                                                                break;
+                                                            default:
+                                                                qtde = (i == qtdItensMontagem
+                                                                           ? Math.Ceiling(1000M / qtdItensMontagem)
+                                                                           : Math.Floor(1000M / qtdItensMontagem)) / 1000;
                                                                 break;
                                                         }
 
@@ -1182,7 +1187,7 @@ namespace Mobcom.Hubs
         {
             try
             {
-                if (_dbConnection == null)
+                if (_dbConnection == null || _dbConnection.Status == Kcms.Database.enmDatabaseStatus.Disconnected)
                 {
                     _dbConnection = new DatabaseConnection("SqlServer", Settings.Default.DataBaseName, Settings.Default.DataBaseServer, Settings.Default.DataBaseUser, Settings.Default.DataBasePassword);
                     if (_dbConnection == null || _dbConnection.Status == Kcms.Database.enmDatabaseStatus.Disconnected)
@@ -1201,7 +1206,11 @@ namespace Mobcom.Hubs
 
                 return _PARAM_SOLUS != null;
             }
-            catch { }
+            catch
+            {
+                // parâmetros abertos pela metade não ficam guardados
+                _PARAM_SOLUS = null;
+            }
 
             return false;
         }
