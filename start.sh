@@ -5,7 +5,7 @@
 set -e
 RAIZ="$(cd "$(dirname "$0")" && pwd)"
 RUN="$RAIZ/.run"
-WEB="$RAIZ/002_Mobcom/src/DraberixSys_Mobcom2"
+WEB="$RAIZ/Mobcom"
 PORTA=8080
 PORTA_FASTCGI=9000
 PORTA_MENUSERVICE=5080

@@ -6,7 +6,7 @@ RAIZ="$(cd "$(dirname "$0")" && pwd)"
 cd "$RAIZ"
 
 ./start.sh stop >/dev/null
-rm -rf 002_Mobcom/src/DraberixSys_Mobcom2/App_Data/SOLUS.sqlite 002_Mobcom/src/DraberixSys_Mobcom2/ImpRemota
+rm -rf Mobcom/App_Data/SOLUS.sqlite Mobcom/ImpRemota
 ./start.sh || exit 1
 
 for i in $(seq 1 60); do

@@ -30,7 +30,7 @@ namespace Mobcom.Tests
         public readonly Parametros Parametros;
         public readonly Facade Facade;
 
-        public static readonly string Web = Path.Combine(Raiz, "002_Mobcom", "src", "DraberixSys_Mobcom2");
+        public static readonly string Web = Path.Combine(Raiz, "Mobcom");
 
         /// <summary>
         /// Banco do site em execução (App_Data da raiz web), para conferir o que as tarefas da página e do Pede+ gravaram.
