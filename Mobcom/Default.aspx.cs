@@ -306,7 +306,7 @@ namespace Mobcom
 
                     string separaUnidades = "SEPARA_UNIDADES=";
 
-                    string cxCubo = "PESAVEL=";
+                    string pesavel = "PESAVEL=";
 
                     codProd = codProd + o.CODPROD.ToString();
                     codBarra = codBarra + o.CODBARRA;
@@ -327,7 +327,7 @@ namespace Mobcom
                     precoWeb = precoWeb + ((publicaWeb == "true") ? o.VALORWEB.GetValueOrDefault().ToString(2) : o.PRECOVEND.GetValueOrDefault().ToString(2));
                     embalagem = embalagem + (o.EMBALAGEM.GetValueOrDefault() == "S" ? "true" : "false");
                     separaUnidades = separaUnidades + (o.SEPARA_UNIDADES.GetValueOrDefault() == "S" ? "true" : "false");
-                    cxCubo = cxCubo + (o.PESAVEL.GetValueOrDefault() == "S" ? "true" : "false");
+                    pesavel = pesavel + (o.PESAVEL.GetValueOrDefault() == "S" ? "true" : "false");
 
                     codProd = codProd + "<;>";
                     codBarra = codBarra + "<;>";
@@ -347,9 +347,9 @@ namespace Mobcom
                     precoWeb = precoWeb + "<;>";
                     embalagem = embalagem + "<;>";
                     separaUnidades = separaUnidades + "<;>";
-                    cxCubo = cxCubo + "<;>";
+                    pesavel = pesavel + "<;>";
 
-                    dft_pct_cdprodutos.Value += codProd + codBarra + codGenero + codGrupo + codSubgrupo + descrNf + permFracionar + prodAux + lugar + montagem + qtde + observacao + id + unidade + precoVend + precoWeb + embalagem + separaUnidades + cxCubo + "<#>";
+                    dft_pct_cdprodutos.Value += codProd + codBarra + codGenero + codGrupo + codSubgrupo + descrNf + permFracionar + prodAux + lugar + montagem + qtde + observacao + id + unidade + precoVend + precoWeb + embalagem + separaUnidades + pesavel + "<#>";
                 }
             }
             catch (Exception ex)
@@ -2073,12 +2073,12 @@ namespace Mobcom
                                         }
                                         break;
                                     case Page_Teclado_GerarSenha:
-                                        int isComanda = so.FacadeBO.comandaBO.GetCodigoMesaByComanda(so.codMesa);
+                                        int codigoDaMesa = so.FacadeBO.comandaBO.GetCodigoMesaByComanda(so.codMesa);
                                         StatusMesa status = so.FacadeBO.comandaBO.GetStatusComanda(so.codMesa);
 
-                                        if (isComanda > 0  || status == StatusMesa.StatusInvalido)
+                                        if (codigoDaMesa > 0  || status == StatusMesa.StatusInvalido)
                                         {
-                                            dft_thread_message.Value = (isComanda > 0) ? string.Format("A comanda informada está vinculada a uma mesa. \nA alteração de senha pode ser feita cosultando a mesa {0}.", isComanda) : "Mesa inválida";
+                                            dft_thread_message.Value = (codigoDaMesa > 0) ? string.Format("A comanda informada está vinculada a uma mesa. \nA alteração de senha pode ser feita cosultando a mesa {0}.", codigoDaMesa) : "Mesa inválida";
 
                                             lblTitulo.InnerText = "GERAR SENHA";
                                             lblInformacao.InnerText =  "Informe a mesa:";

@@ -550,11 +550,11 @@ namespace Mobcom.Hubs
                                                 {
                                                     if (montagem.Any() && montagem.Count == (poscomposition + 1))
                                                     {
-                                                        var mONtagem = montagem[poscomposition];
-                                                        mONtagem.obsAdd =
-                                                            string.IsNullOrWhiteSpace(mONtagem.obsAdd)
+                                                        var itemMontagem = montagem[poscomposition];
+                                                        itemMontagem.obsAdd =
+                                                            string.IsNullOrWhiteSpace(itemMontagem.obsAdd)
                                                                 ? subItem.ProductName
-                                                                : mONtagem.obsAdd + ", " + subItem.ProductName;
+                                                                : itemMontagem.obsAdd + ", " + subItem.ProductName;
                                                     }
                                                     continue;
                                                 }
