@@ -18,14 +18,14 @@ namespace Mobcom
         {
             get
             {
-                return myType.Assembly.GetName().Name.ToString();
+                return myType.Assembly.GetName().Name;
             }
         }
         public string AsmFQName
         {
             get
             {
-                return myType.Assembly.GetName().FullName.ToString();
+                return myType.Assembly.GetName().FullName;
             }
         }
         public string CodeBase

@@ -945,7 +945,7 @@ namespace Mobcom
                     if ((cdj.CODBARRA != so.PARAM_SOLUS.Geral.CodBarraProdComplemCouvert) &&
                            cdj.CODBARRA != so.PARAM_SOLUS.Geral.CodBarraProdComplementaConsumacao)
                     {
-                        vlrTotalSemConsumacaoCouvert += (cdj.VLRTOTAL.HasValue ? (decimal)cdj.VLRTOTAL.Value : 0);
+                        vlrTotalSemConsumacaoCouvert += (cdj.VLRTOTAL.HasValue ? cdj.VLRTOTAL.Value : 0);
                     }
                 }
 
@@ -966,7 +966,7 @@ namespace Mobcom
                     cmPcClt.DESCRNF = so.ProdCouvert.DescricaoPDV;
                     cmPcClt.QTDE = multiplicador;
                     cmPcClt.UNIDADE = so.ProdCouvert.Unidade;
-                    cmPcClt.CODBARRA = ((Kcms.Solus.ProdSerialized)so.ProdCouvert).CodBarra;
+                    cmPcClt.CODBARRA = so.ProdCouvert.CodBarra;
                     cmPcClt.HORA = DateTime.Now.TimeOfDay;
                     cmPcClt.ID = so.idCouvCons;
 
@@ -980,7 +980,7 @@ namespace Mobcom
                     cmPcClt.DESCRNF = so.ProdConsumacao.DescricaoPDV;
                     cmPcClt.QTDE = multiplicador;
                     cmPcClt.UNIDADE = so.ProdConsumacao.Unidade;
-                    cmPcClt.CODBARRA = ((Kcms.Solus.ProdSerialized)so.ProdConsumacao).CodBarra;
+                    cmPcClt.CODBARRA = so.ProdConsumacao.CodBarra;
                     cmPcClt.HORA = DateTime.Now.TimeOfDay;
                     cmPcClt.ID = so.idCouvCons;
 
@@ -1031,7 +1031,7 @@ namespace Mobcom
                     btn.Disabled = true;
                     Table table = new Table();
                     table.HorizontalAlign = HorizontalAlign.Right;
-                    table.Width = new Unit((double)238);
+                    table.Width = new Unit(238);
                     TableRow tlRow = new TableRow();
                     TableCell tlHora = new TableCell();
                     tlHora.HorizontalAlign = HorizontalAlign.Right;
@@ -1062,10 +1062,10 @@ namespace Mobcom
                     tlPreco.Controls.Add(preco);
                     tlCodBarra.Controls.Add(lblCodbarra);
 
-                    tlHora.Width = new Unit((double)50);
-                    tlQtde.Width = new Unit((double)70);
-                    tlPreco.Width = new Unit((double)70);
-                    tlCodBarra.Width = new Unit((double)70);
+                    tlHora.Width = new Unit(50);
+                    tlQtde.Width = new Unit(70);
+                    tlPreco.Width = new Unit(70);
+                    tlCodBarra.Width = new Unit(70);
 
                     tlRow.Cells.Add(tlCodBarra);
                     tlRow.Cells.Add(tlQtde);
@@ -1089,7 +1089,7 @@ namespace Mobcom
 
                     Table table = new Table();
                     table.HorizontalAlign = HorizontalAlign.Right;
-                    table.Width = new Unit((double)238);
+                    table.Width = new Unit(238);
 
                     btn.Disabled = true;
                     TableRow tlRow = new TableRow();
@@ -1121,10 +1121,10 @@ namespace Mobcom
                     tlCodBarra.Controls.Add(lblCodbarra);
 
                     
-                    tlHora.Width = new Unit((double)50);
-                    tlQtde.Width = new Unit((double)70);
-                    tlPreco.Width = new Unit((double)70);
-                    tlCodBarra.Width = new Unit((double)70);
+                    tlHora.Width = new Unit(50);
+                    tlQtde.Width = new Unit(70);
+                    tlPreco.Width = new Unit(70);
+                    tlCodBarra.Width = new Unit(70);
 
                     tlRow.Cells.Add(tlCodBarra);
                     tlRow.Cells.Add(tlQtde);
@@ -1889,7 +1889,7 @@ namespace Mobcom
                                     so.vlrNrPessoas = 0;
                                 }
 
-                                client_session_nr_pessoas.Value = so.vlrNrPessoas.ToInt().ToString();
+                                client_session_nr_pessoas.Value = so.vlrNrPessoas.ToString();
                                 so.pedNrPessoas = false;
                             }
 

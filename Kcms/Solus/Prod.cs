@@ -5,15 +5,12 @@ using System.Data;
 
 namespace Kcms.Solus
 {
-    public class ProdSerialized
+    public class Prod
     {
         public string CodBarra { get; set; }
         public string DescricaoPDV { get; set; }
         public string Unidade { get; set; }
-    }
 
-    public class Prod : ProdSerialized
-    {
         public void Assign(Prod origem)
         {
             CodBarra = origem.CodBarra;
